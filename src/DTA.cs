@@ -180,9 +180,7 @@ namespace Automat
 
         public bool SaveToFile(string filename)
         {
-            // OpenOrCreate does not truncate, so bytes past the written length of an existing file
-            // remain.
-            FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
             byte[] line = new byte[2];
 
             line[1] = 0;
