@@ -196,7 +196,7 @@ namespace Automat
                     // becomes 1.
                     line = Encoding.UTF8.GetBytes(stateTransition[i,j].ToString("X"));
                     fs.Write(line, 0, 1);
-                    stateTransition[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
+                    stateTransition[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line, 0, 1), 16);
                 }
             }
 
@@ -208,7 +208,7 @@ namespace Automat
                 {
                     line = Encoding.UTF8.GetBytes(output[i,j].ToString("X"));
                     fs.Write(line, 0, 1);
-                    output[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
+                    output[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line, 0, 1), 16);
                 }
             }
 
