@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Automat
 {
-    class DTA
+    public class DTA
     {
         private int[] input;
         private int curState;
