@@ -114,7 +114,7 @@ namespace Automat
 
         public bool LoadFromFile(string filename)
         {
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] line;
             int position = 0, btoread = 0;
 
@@ -148,8 +148,16 @@ namespace Automat
                     position += btoread;
 
                     // Each byte must be one hex character. Anything else makes Convert throw
-                    // instead of returning false.
-                    stateTransition[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
+                    // instead of returning false. A digit at or above StateSize names no state.
+                    int next = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
+
+                    if (next >= StateSize)
+                    {
+                        fs.Close();
+                        return false;
+                    }
+
+                    stateTransition[i, j] = next;
                 }
             }
 

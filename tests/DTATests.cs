@@ -111,6 +111,12 @@ namespace Automat
             Assert.True(dta.LoadFromFile(file));
             Assert.Equal(Parity().GetStateTransition(), dta.GetStateTransition());
             Assert.Equal(Parity().GetOutput(), dta.GetOutput());
+
+            // A transition digit at or above StateSize names no state of this machine.
+            File.WriteAllText(file, "20000000");
+            Assert.False(dta.LoadFromFile(file));
+            dta.Input(0);
+            Assert.Equal(0, dta.GetCurrentState());
             File.Delete(file);
         }
 
