@@ -116,7 +116,7 @@ namespace Automat
         {
             using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] line;
-            int position = 0, btoread = 0;
+            int position = 0, bytesRead = 0;
 
             line = new byte[1] { 0 };
 
@@ -137,15 +137,15 @@ namespace Automat
             {
                 for (int j=0; j<AltSize; j++)
                 {
-                    btoread = fs.Read(line, 0, 1);
+                    bytesRead = fs.Read(line, 0, 1);
 
-                    if (btoread == 0)
+                    if (bytesRead == 0)
                     {
                         fs.Close();
                         return false;
                     }
 
-                    position += btoread;
+                    position += bytesRead;
 
                     // Each byte must be one hex character. Anything else makes Convert throw
                     // instead of returning false. A digit at or above StateSize names no state.
@@ -167,15 +167,15 @@ namespace Automat
             {
                 for (int j = 0; j < AltSize; j++)
                 {
-                    btoread = fs.Read(line, 0, 1);
+                    bytesRead = fs.Read(line, 0, 1);
 
-                    if (btoread == 0)
+                    if (bytesRead == 0)
                     {
                         fs.Close();
                         return false;
                     }
 
-                    position += btoread;
+                    position += bytesRead;
 
                     output[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
                 }
