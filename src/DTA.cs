@@ -116,7 +116,7 @@ namespace Automat
         {
             using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] line;
-            int position = 0, bytesRead = 0;
+            int bytesRead = 0;
 
             line = new byte[1] { 0 };
 
@@ -145,8 +145,6 @@ namespace Automat
                         return false;
                     }
 
-                    position += bytesRead;
-
                     // Each byte must be one hex character. Anything else makes Convert throw
                     // instead of returning false. A digit at or above StateSize names no state.
                     int next = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
@@ -174,8 +172,6 @@ namespace Automat
                         fs.Close();
                         return false;
                     }
-
-                    position += bytesRead;
 
                     output[i, j] = Convert.ToInt32(Encoding.UTF8.GetString(line), 16);
                 }
